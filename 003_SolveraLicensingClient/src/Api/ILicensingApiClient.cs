@@ -1,4 +1,3 @@
-using System = global::System;
 
 #pragma warning disable 108
 #pragma warning disable 114

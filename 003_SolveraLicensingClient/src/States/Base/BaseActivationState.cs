@@ -132,7 +132,7 @@ namespace Solvera.Licensing.Client.States.Base
             if (ActivationOptions.OfflineActivationOptions?.TenantRsaKeyModulus == null)
             {
                 throw new ActivationException(
-                    $"'{nameof(ActivationOptions.OfflineActivationOptions.TenantRsaKeyModulus)}' must be initialized to use the offline activation flow. See '{nameof(LicensingClientBuilder.WithOfflineActivationSupport)}()' option for more details");
+                    $"'{nameof(ActivationOptions.OfflineActivationOptions.TenantRsaKeyModulus)}' must be initialized to use the offline activation flow. See '{nameof(ActivationOptionsBuilder.WithOfflineActivationSupport)}()' option for more details");
             }
 
             return new PublicRsaKey(ActivationOptions.OfflineActivationOptions.TenantRsaKeyModulus);
