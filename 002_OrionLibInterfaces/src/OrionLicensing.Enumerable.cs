@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using OrionLib.Properties;
 using System;
 using System.Collections.Generic;

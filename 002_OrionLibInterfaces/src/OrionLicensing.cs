@@ -186,7 +186,7 @@ namespace OrionLib.Interfaces
             try
             {
                 await PullPersistedStateAsync();
-                return await _activation.GenerateOfflineActivationRequestToken(ActivationCode, StateMetadata);
+                return await _activation.GenerateOfflineActivationRequestToken(ActivationCode, stateMetadata: StateMetadata);
             }
             catch (Exception ex)
             {
