@@ -160,9 +160,7 @@ namespace SelreRa
         /// </summary>
         private static bool IsRunningOnTerminalServer()
         {
-            CommonLocations commonLocs = (CommonLocations)Activator.CreateInstance(
-            Marshal.GetTypeFromCLSID(new Guid("C63B1F26-08CD-4DC8-8635-6C90183A5553"))
-    );
+            CommonLocations commonLocs = new CommonLocations();
             // Use the COM object.
             var serverName = commonLocs.server_name();
             var terminalName = commonLocs.terminal_name();
@@ -199,9 +197,9 @@ namespace SelreRa
                     {
                         switch (globalOrion.State)
                         {
-                            case ActivationState.Invalid:
+                            case ActivationState.Uninitialized:
                                 break;
-                            case ActivationState.Unregistered:
+                            case ActivationState.NotActivated:
                                 break;
                             case ActivationState.LeaseExpired:
                                 //offline lease expired do for online
@@ -210,7 +208,7 @@ namespace SelreRa
                                     MessageBox.Show("License lease expired on " + globalOrion.LeaseExpiry.ToString("yyyy-MM-dd") + ". Connect to the internet to refresh the license lease.  ", "Lease Period Refresh", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 }
                                 break;
-                            case ActivationState.EntitlementExpired:
+                            case ActivationState.EntitlementNotActive:
                                 if (globalOrion.Mode == ActivationMode.Online)
                                 {
                                     MessageBox.Show("License server cannot be reached. Please check your network connection.", "Network Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -238,12 +236,12 @@ namespace SelreRa
                     case ActivationState.LeaseExpired:
                         validFlag = HandleLeaseExpired();
                         break;
-                    case ActivationState.EntitlementExpired:
+                    case ActivationState.EntitlementNotActive:
                         validFlag = HandleEntitlementExpired();
                         break;
-                    case ActivationState.Invalid:
+                    case ActivationState.Uninitialized:
                         break;
-                    case ActivationState.Unregistered:
+                    case ActivationState.NotActivated:
                         break;
                     default:
                         validFlag = HandleActiveEntitlement();
@@ -281,9 +279,9 @@ namespace SelreRa
                     {
                         switch (globalOrion.State)
                         {
-                            case ActivationState.Invalid:
+                            case ActivationState.Uninitialized:
                                 break;
-                            case ActivationState.Unregistered:
+                            case ActivationState.NotActivated:
                                 break;
                             case ActivationState.LeaseExpired:
                                 //offline lease expired do for online
@@ -292,7 +290,7 @@ namespace SelreRa
                                     MessageBox.Show("License lease expired on " + globalOrion.LeaseExpiry.ToString("yyyy-MM-dd") + ". Connect to the internet to refresh the license lease.  ", "Lease Period Refresh", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 }
                                 break;
-                            case ActivationState.EntitlementExpired:
+                            case ActivationState.EntitlementNotActive:
                                 if (globalOrion.Mode == ActivationMode.Online)
                                 {
                                     MessageBox.Show("License server cannot be reached. Please check your network connection.", "Network Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -318,12 +316,12 @@ namespace SelreRa
                     case ActivationState.LeaseExpired:
                         validFlag = HandleLeaseExpired();
                         break;
-                    case ActivationState.EntitlementExpired:
+                    case ActivationState.EntitlementNotActive:
                         validFlag = HandleEntitlementExpired();
                         break;
-                    case ActivationState.Invalid:
+                    case ActivationState.Uninitialized:
                         break;
-                    case ActivationState.Unregistered:
+                    case ActivationState.NotActivated:
                         break;
                     default:
                         validFlag = HandleActiveEntitlement();
@@ -413,7 +411,7 @@ namespace SelreRa
             }
 
             // Pool sync is attempted only for valid, non-offline licences on a terminal server.
-            if (globalOrion.State == ActivationState.Valid && globalOrion.Mode != ActivationMode.Offline)
+            if (globalOrion.State == ActivationState.Active && globalOrion.Mode != ActivationMode.Offline)
             {
                 try
                 {
@@ -439,7 +437,7 @@ namespace SelreRa
             }
 
             //check to see if the lease can be extended for online licenses
-            if (globalOrion.State == ActivationState.Valid)
+            if (globalOrion.State == ActivationState.Active)
             {
                 CheckLeaseRemaining();
             }
@@ -523,7 +521,7 @@ namespace SelreRa
                         string[] lineVal = lineStr.Split(',');
                         if (lineVal.Length > 3)
                         {
-                            if (lineVal[3] == ONLINEDOWN && globalOrion.State == ActivationState.Valid && globalOrion.Mode != ActivationMode.Offline) //connection re-estibed
+                            if (lineVal[3] == ONLINEDOWN && globalOrion.State == ActivationState.Active && globalOrion.Mode != ActivationMode.Offline) //connection re-estibed
                             {
                                 foreach (ActivationFeature feature in globalOrion.Features)
                                 {
@@ -583,7 +581,7 @@ namespace SelreRa
             try
             {
                 // An unregistered licence has no entitlement to read, so Offering stays "".
-                if (globalOrion.State != ActivationState.Unregistered)
+                if (globalOrion.State != ActivationState.NotActivated)
                 {
                     offeringTemp = globalOrion.GetActivationEntitlement().OfferingName;
                 }
@@ -649,9 +647,7 @@ namespace SelreRa
             //if logged in from server already, remove one from element pool count, throw error for license server down
             string FunctionType = OFFLINE;
 
-            CommonLocations commonLocs = (CommonLocations)Activator.CreateInstance(
-            Marshal.GetTypeFromCLSID(new Guid("C63B1F26-08CD-4DC8-8635-6C90183A5553"))
-    );
+            CommonLocations commonLocs = new CommonLocations();
             Terminal_Name = commonLocs.terminal_name();
             // This releases the COM object.
             commonLocs = null;
@@ -705,7 +701,7 @@ namespace SelreRa
             {
                 // If the server is unreachable but the cached state is valid, seats are counted
                 // from the ONLINEDOWN lines in the lock file instead.
-                if (e.Source.Contains("mscorlib") && globalOrion.State == ActivationState.Valid)
+                if (e.Source.Contains("mscorlib") && globalOrion.State == ActivationState.Active)
                 {
                     FunctionType = ONLINEDOWN;
                     if (IsLocalEPAvailable(ElementPool, FunctionType))
@@ -786,9 +782,7 @@ namespace SelreRa
         /// </summary>
         public void DecrementElementPool(string ElementPool, int Amount, string Username)
         {
-            CommonLocations commonLocs = (CommonLocations)Activator.CreateInstance(
-            Marshal.GetTypeFromCLSID(new Guid("C63B1F26-08CD-4DC8-8635-6C90183A5553"))
-            );
+            CommonLocations commonLocs = new CommonLocations();
             // Use the COM object.
             Terminal_Name = commonLocs.terminal_name();
             string serverName = commonLocs.server_name();
@@ -804,7 +798,7 @@ namespace SelreRa
             try
             {
                 InitializeLicenseManager(ProductNameConfig);
-                if (globalOrion.State != ActivationState.Unregistered && globalOrion.State != ActivationState.Invalid && globalOrion.Mode != ActivationMode.Offline) //online, only if valid state
+                if (globalOrion.State != ActivationState.NotActivated && globalOrion.State != ActivationState.Uninitialized && globalOrion.Mode != ActivationMode.Offline) //online, only if valid state
                 {
                     foreach (ActivationFeature feature in globalOrion.Features)
                     {
@@ -825,7 +819,7 @@ namespace SelreRa
             {
                 // On a connection failure for an ONLINE user, it returns early, so the lock-file
                 // line is kept.
-                if (e.Source.Contains("mscorlib") && globalOrion.State == ActivationState.Valid && FileIO.IsUserLoggedInOnline(Username, Terminal_Name, ElementPool, ProductName))
+                if (e.Source.Contains("mscorlib") && globalOrion.State == ActivationState.Active && FileIO.IsUserLoggedInOnline(Username, Terminal_Name, ElementPool, ProductName))
                 {
                     //dont save to log file if this is a failed server connection
                     return;
@@ -855,7 +849,7 @@ namespace SelreRa
 
                 foreach (ActivationFeature feature in globalOrion.Features)
                 {
-                    if (feature.Type == FeatureType.ElementPoolFeature)
+                    if (feature.Type == FeatureType.ElementPool)
                     {
                         // Seats in use equal Total minus Available. For example, 10 total and 7
                         // available releases 3.
@@ -890,7 +884,7 @@ namespace SelreRa
                 foreach (ActivationFeature feature in globalOrion.Features)
                 {
                     // Only active feature-flag features are listed. Element pools are excluded.
-                    if (feature.Type == FeatureType.FeatureFlag && feature.Active == 1)
+                    if (feature.Type == FeatureType.Bool && feature.Active == 1)
                     {
                         features.Add(feature.Key);
                     }

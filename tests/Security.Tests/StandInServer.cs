@@ -24,7 +24,10 @@ namespace Security.Tests
                 RedirectStandardOutput = true
             });
             // The first line is written once the listener has started.
-            _process.StandardOutput.ReadLine();
+            if (_process.StandardOutput.ReadLine() == null)
+            {
+                throw new InvalidOperationException("The licensing server stand-in did not start on " + Url);
+            }
             _process.StandardOutput.ReadToEndAsync();
         }
 
