@@ -172,7 +172,7 @@ namespace SelreRa
 
         /// <summary>
         /// Returns true for an active entitlement, or for a lease that refreshed. Returns false for
-        /// Invalid, Unregistered, expired, or any error shown to the user.
+        /// Uninitialized, NotActivated, expired, or any error shown to the user.
         /// </summary>
         public bool IsLicenseValid()
         {

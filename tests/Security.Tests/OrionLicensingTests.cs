@@ -112,7 +112,7 @@ namespace Security.Tests
             using (var rsa = new RSACryptoServiceProvider(2048))
             using (new OrionWorkFolder())
             {
-                PrivateSettings.Default["Public_Key"] = Convert.ToBase64String(rsa.ExportParameters(false).Modulus).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+                PrivateSettings.Default["Public_Key"] = Modulus(rsa);
                 try
                 {
                     var com = new OrionLicensingCOM();
@@ -130,6 +130,12 @@ namespace Security.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The key's public modulus in base64url, as the settings and options carry it.
+        /// </summary>
+        internal static string Modulus(RSACryptoServiceProvider rsa) =>
+            Convert.ToBase64String(rsa.ExportParameters(false).Modulus).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
         /// <summary>
         /// Reads a request token with the private half of the test's own key: "001", then the RSA

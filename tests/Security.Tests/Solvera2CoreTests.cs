@@ -79,7 +79,7 @@ namespace Security.Tests
         {
             using (var rsa = new RSACryptoServiceProvider(2048))
             {
-                var modulus = Convert.ToBase64String(rsa.ExportParameters(false).Modulus).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+                var modulus = OrionLicensingTests.Modulus(rsa);
                 var activation = new Activation(opt =>
                 {
                     ActivationTests.Options(new InMemoryActivationStorage())(opt);
