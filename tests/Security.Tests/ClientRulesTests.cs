@@ -137,6 +137,17 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void FeatureUpdateAddsToAStateWithoutFeatures()
+        {
+            var state = new ActivationStateData();
+            state.UpdateActivationStateFromFeatureState(new FeatureStateData { Key = "seats", Active = 1, Total = 5 });
+            state.UpdateActivationStateFromFeatureState(new FeatureStateData { Key = "seats", Active = 2, Total = 5 });
+
+            var feature = Assert.Single(state.Features);
+            Assert.Equal(2L, feature.Active);
+        }
+
+        [Fact]
         public async Task InMemoryStorageHandsOutCopies()
         {
             var storage = new InMemoryActivationStorage();

@@ -1,4 +1,5 @@
 using Solvera.Licensing.Client.Persistence.Models;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Solvera.Licensing.Client.Persistence
@@ -12,6 +13,7 @@ namespace Solvera.Licensing.Client.Persistence
         public static void UpdateActivationStateFromFeatureState(this ActivationStateData stateModel,
             FeatureStateData featureStateModel)
         {
+            stateModel.Features ??= new List<FeatureStateData>();
             var existing =
                 stateModel.Features.SingleOrDefault(f => f.Key == featureStateModel.Key);
 
